@@ -128,7 +128,7 @@ namespace ArabicLib
 							break;
 						if (ch != ' ') 
 						{
-							if (!IsNumeric(ch) && j > 0 && IsNumeric(data[j-1]) || 
+							if (!IsNumeric(ch) && j > i && IsNumeric(data[j-1]) || 
 								!IsSymbol(ch) && !IsNumeric(ch) && IsArabicChar(ch) != isArabic)
 								break;
 							if (!IsSymbol(ch))
