@@ -124,11 +124,13 @@ namespace ArabicLib
 					for (int j = i; j < offset + length; j++)
 					{
 						ch = data[j];
-						if (isNumeric && !IsNumeric(ch))
+						bool inNumber = (ch == '.' || ch == ':' || ch == '/') && j > i && IsNumeric(data[j-1]) &&
+							j + 1 < offset + length && IsNumeric(data[j+1]);
+						if (isNumeric && !IsNumeric(ch) && !inNumber)
 							break;
 						if (ch != ' ') 
 						{
-							if (!IsNumeric(ch) && j > i && IsNumeric(data[j-1]) || 
+							if (!IsNumeric(ch) && !inNumber && j > i && IsNumeric(data[j-1]) || 
 								!IsSymbol(ch) && !IsNumeric(ch) && IsArabicChar(ch) != isArabic)
 								break;
 							if (!IsSymbol(ch))

@@ -60,6 +60,8 @@ namespace ArabicLib.Tests
 			Assert.Equal("\uFE8F»", processor.ProcessText("«ب"));
 			Assert.Equal("\uFE8F a(b)c", processor.ProcessText("a(b)c ب"));
 			Assert.Equal("abc 12 \uFE8F", processor.ProcessText("ب abc 12"));
+			// a point, colon or slash between digits keeps the number in one run
+			Assert.Equal("abc 12:30 3.14 \uFE8F", processor.ProcessText("ب 3.14 abc 12:30"));
 			Assert.Equal("", processor.ProcessText(null));
 			Assert.Equal("", processor.ProcessText(""));
 		}
