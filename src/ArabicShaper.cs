@@ -361,7 +361,7 @@ namespace ArabicLib
 		{
             if (!InShapeRange(ch))
 				return false;
-			byte offset=(byte)(ch-SHAPE_MAP_RANGE[0]);
+			int offset=ch-SHAPE_MAP_RANGE[0];
 			byte type=CHAR_LINK_TYPE[offset];
 			return type!=NONE;
 		}
@@ -374,7 +374,7 @@ namespace ArabicLib
 		{
 			if (!InShapeRange(ch))
 				return false;
-			byte offset=(byte)(ch-SHAPE_MAP_RANGE[0]);
+			int offset=ch-SHAPE_MAP_RANGE[0];
 			byte type=CHAR_LINK_TYPE[offset];
 			return (type==DUAL || type==CAUSING);			
 		}
