@@ -464,8 +464,7 @@ namespace ArabicLib
 			for (int i = 0; i < text.Length; i++) 
 			{
 				char ch = text[i];
-				int nextOffset = i+1;
-				int nextPos = nextOffset;			
+				int nextPos = i+1;			
 				
 				//--------------------------------------------------
 				
